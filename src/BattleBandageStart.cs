@@ -13,6 +13,7 @@ using TaleWorlds.GauntletUI.Data;
 using TaleWorlds.Library;
 using TaleWorlds.MountAndBlade;
 using TaleWorlds.MountAndBlade.Diamond;
+using TaleWorlds.ObjectSystem;
 using TaleWorlds.TwoDimension;
 using Texture = TaleWorlds.Engine.Texture;
 namespace BattleBandage

@@ -264,7 +264,7 @@ namespace BattleBandage
 
 
 			//判断恢复目标是否在被打断的时候
-			if (cureAgents != null && cureAgents.Contains(affectedAgent) && damage > 0) 
+			if (cureAgents != null && (cureAgents.Contains(affectedAgent) || IsShow && affectedAgent == PlayerAgent) && damage > 0) 
             {
                 if (IsShow)
                 {

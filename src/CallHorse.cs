@@ -45,6 +45,7 @@ namespace BattleBandage
         public override void OnMissionTick(float dt)
         {
             if (!CheckPlayerAlive()) return;
+            if (actionlook == null) actionlook = new LookActions(PlayerAgent, base.Mission);
             actionlook?.Update(dt);
             if (IsCoold)
             {
