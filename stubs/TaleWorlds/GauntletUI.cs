@@ -94,15 +94,12 @@ namespace TaleWorlds.TwoDimension
 
     public class SpriteCategory
     {
-        public string Name { get; }
-
         public Vec2i[] SheetSizes { get; set; }
 
         public List<Texture> SpriteSheets { get; } = new List<Texture>();
 
         public SpriteCategory(string name, SpriteData spriteData, int spriteSheetCount)
         {
-            Name = name;
         }
 
         /// <summary>One sheet for each of SheetSizes; with nothing to draw, each is blank until the caller sets it.</summary>

@@ -83,9 +83,9 @@ namespace TaleWorlds.Library
 
     public struct Mat3
     {
-        public Vec3 s, f, u;
+        public Vec3 f;
 
-        public static Mat3 Identity => new Mat3 { s = new Vec3(1, 0), f = new Vec3(0, 1), u = new Vec3(0, 0, 1) };
+        public static Mat3 Identity => new Mat3 { f = new Vec3(0f, 1f) };
     }
 
     public struct MatrixFrame
@@ -100,16 +100,11 @@ namespace TaleWorlds.Library
         }
     }
 
+    /// <summary>A message's colour, which the stand-in does not show.</summary>
     public struct Color
     {
-        public float Red, Green, Blue, Alpha;
-
-        public Color(float red, float green, float blue, float alpha = 1f)
+        public Color(float red, float green, float blue, float alpha)
         {
-            Red = red;
-            Green = green;
-            Blue = blue;
-            Alpha = alpha;
         }
     }
 
