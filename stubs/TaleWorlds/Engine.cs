@@ -196,6 +196,10 @@ namespace TaleWorlds.GauntletUI.Data
     /// </summary>
     public class GauntletMovie
     {
+        /// <summary>The Widget classes, found once the first movie loads, when the modules are in.</summary>
+        private static readonly Lazy<List<Type>> WidgetTypes = new Lazy<List<Type>>(() =>
+            AppDomain.CurrentDomain.GetAssemblies().SelectMany(TypesOf).Where(typeof(Widget).IsAssignableFrom).ToList());
+
         private readonly ViewModel _dataSource;
 
         public string MovieName { get; }
@@ -211,8 +215,7 @@ namespace TaleWorlds.GauntletUI.Data
 
         private void Load(XmlElement element, Widget parent)
         {
-            Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(TypesOf)
-                .FirstOrDefault(t => t.Name == element.Name && typeof(Widget).IsAssignableFrom(t));
+            Type type = WidgetTypes.Value.FirstOrDefault(t => t.Name == element.Name);
             Widget widget = type == null ? null : (Widget)Activator.CreateInstance(type, new UIContext());
             if (widget != null)
             {
