@@ -1,9 +1,9 @@
 /*
  * Module entry point that hooks the game's lifecycle and writes each stage to LPLog. The first
  * time a game starts, it registers the add-on's interface images as sprites. It adds
- * BattleCureBehavior to campaign games and prepares the added skill during DoLoading. LoadSkill
- * reads IsNew, which only OnCampaignStart sets, to tell a fresh campaign from a loaded save. For a
- * loaded save it reseeds every hero's Medicine skill.
+ * BattleCureBehavior to campaign games and prepares the added skill during a campaign's DoLoading.
+ * LoadSkill reads IsNew, which OnCampaignStart sets and OnGameEnd clears, to tell a fresh campaign
+ * from a loaded save. For a loaded save it reseeds every hero's Medicine skill.
  */
 using System.IO;
 using TaleWorlds.CampaignSystem;
@@ -27,8 +27,8 @@ namespace BattleBandage
 
         public BattleNewSkill NewSkill;
         /// <summary>
-        /// Set only by OnCampaignStart. While it is false, LoadSkill treats the game as a loaded
-        /// save.
+        /// Set by OnCampaignStart and cleared by OnGameEnd. While it is false, LoadSkill treats the
+        /// game as a loaded save.
         /// </summary>
         public bool IsNew;
 
@@ -97,8 +97,10 @@ namespace BattleBandage
         public override bool DoLoading(Game game)
         {
             LPLog.Instance.LogInfo("DoLoading");
-            // Returning true reports that loading finished in this single call.
-            LoadSkill(game);
+            // Returning true reports that loading finished in this single call. Only a campaign has
+            // the perk list and heroes that LoadSkill works on.
+            if (Campaign.Current != null)
+                LoadSkill(game);
             return true;
         }
         public void LoadSkill(Game game)
@@ -124,6 +126,7 @@ namespace BattleBandage
 
         public override void OnGameEnd(Game game)
         {
+            IsNew = false;
             LPLog.Instance.LogInfo("OnGameEnd");
         }
         public override void OnMissionBehaviourInitialize(Mission mission)
@@ -200,8 +203,8 @@ namespace BattleBandage
                 SpritePart spritePart = new SpritePart(categoryName, category, texture.Width, texture.Height)
                 {
                     SheetID = 1,
-                    SheetX = 1,
-                    SheetY = 1
+                    SheetX = 0,
+                    SheetY = 0
                 };
                 spritePart.UpdateInitValues();
                 SpriteGeneric value2 = new SpriteGeneric(categoryName, spritePart);

@@ -175,7 +175,7 @@ namespace BattleBandage
             {
 
             }
-            else if (CanUseBandage()) 
+            else if (CanUseBandage(Mission.InputManager.IsKeyPressed(InputKey.H))) 
             {
 				//先缓存
 				BandageProgress.RefreshValues();

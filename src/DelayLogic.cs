@@ -29,8 +29,8 @@ namespace BattleBandage
     {
         private static GameTimerEventManager _instance;
         /// <summary>
-        /// Created lazily on first use and kept for the whole process. Reset clears only moveUnits,
-        /// so timers still in DelayTimerList stay queued across missions.
+        /// Created lazily on first use and kept for the whole process. Reset, called when a battle
+        /// ends, drops the timers still in DelayTimerList so that none runs in a later mission.
         /// </summary>
         public static GameTimerEventManager Instance
         {
@@ -53,6 +53,7 @@ namespace BattleBandage
         public void Reset()
         {
             moveUnits.Clear();
+            DelayTimerList.Clear();
         }
         /// <summary>
         /// Removing an ended timer shifts the later ones down, so i is stepped back to visit the
@@ -103,15 +104,15 @@ namespace BattleBandage
         }
 
         /// <summary>
-        /// The dt argument is not used; expiry is judged from MBCommon tick time. IsEnd is set
-        /// before EndAction runs, so the manager removes the timer in the same sweep.
+        /// The dt argument is not used; expiry is judged from MBCommon tick time. Unless the timer
+        /// loops, IsEnd is set before EndAction runs, so the manager removes it in the same sweep.
         /// </summary>
         public void Update(float dt)
         {
 
             if (_timer.Check(_gameTime))
             {
-                IsEnd = true;
+                IsEnd = !IsLoop;
                 EndAction?.Invoke();
             }
         }

@@ -33,8 +33,8 @@ namespace BattleBandage
 
         /// <summary>
         /// A tap of either arrow plays the neighbouring action at once through the IsKeyPressed
-        /// checks. Holding Right for more than MaxTime seconds moves the index by one on every
-        /// frame and only prints it. On release, the IsContorl flag makes ChangeAction(true) step
+        /// checks. Holding either arrow for more than MaxTime seconds moves the index by one on
+        /// every frame and only prints it. On release, the IsContorl flag makes ChangeAction step
         /// once more and play that action.
         /// </summary>
         public void Update(float dt) 
@@ -63,6 +63,7 @@ namespace BattleBandage
                 nowTime += dt;
                 if (nowTime > MaxTime)
                 {
+                    IsContorl = true;
                     currentActionIndex--;
                     if (currentActionIndex < 0) currentActionIndex = actionList.Count - 1;
                     BattleCureBehavior.DisplayMessage(currentActionIndex + " action -> " + actionList[currentActionIndex]);

@@ -48,6 +48,9 @@ namespace Launcher
                 case "campaign" when words[1] == "new" || words[1] == "load":
                     GameHost.StartCampaign(words[1] == "new");
                     break;
+                case "custom":
+                    GameHost.StartCustomBattle(new CustomBattleStarter());
+                    break;
                 case "perk":
                     Hero.MainHero.HeroDeveloper.AddPerk(MBObjectManager.Instance.GetObject<PerkObject>(words[1]) ?? throw new ArgumentException("no such perk"));
                     break;
@@ -84,6 +87,10 @@ namespace Launcher
                 default:
                     throw new ArgumentException("unknown command");
             }
+        }
+
+        private class CustomBattleStarter : IGameStarter
+        {
         }
 
         private static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);

@@ -52,14 +52,21 @@ namespace TaleWorlds.MountAndBlade
         }
 
         /// <summary>Starts a new campaign, or a loaded save when isNew is false, with a CampaignGameStarter unless another starter is given.</summary>
-        public static void StartCampaign(bool isNew, IGameStarter starter = null)
+        public static void StartCampaign(bool isNew, IGameStarter starter = null) => StartGame(new Campaign(), isNew, starter ?? new CampaignGameStarter());
+
+        /// <summary>Starts a game with no campaign, as a custom battle does, with that starter.</summary>
+        public static void StartCustomBattle(IGameStarter starter) => StartGame(null, true, starter);
+
+        /// <summary>A game still running ends first, as on the way back to the menu.</summary>
+        private static void StartGame(Campaign campaign, bool isNew, IGameStarter starter)
         {
-            starter = starter ?? new CampaignGameStarter();
+            if (Game.Current != null)
+                EndGame();
             Game game = Game.Current = new Game();
-            Campaign.Current = new Campaign();
+            Campaign.Current = campaign;
             Each(m => m.OnGameStart(game, starter));
             Each(m => m.BeginGameStart(game));
-            if (isNew)
+            if (isNew && campaign != null)
                 Each(m => m.OnCampaignStart(game, starter));
             Each(m =>
             {

@@ -43,6 +43,9 @@ namespace BattleBandage.Tests
             GameHost.Wait(1f);
             Assert.Equal(1, runs);
             Assert.Empty(GameTimerEventManager.Instance.DelayTimerList);
+            GameTimerEventManager.Instance.AddTimer(new DelayTimer(1f, () => runs++));
+            GameHost.EndMission();
+            Assert.Empty(GameTimerEventManager.Instance.DelayTimerList);
         }
 
         [Fact]
