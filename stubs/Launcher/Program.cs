@@ -49,7 +49,7 @@ namespace Launcher
                     GameHost.StartCampaign(words[1] == "new");
                     break;
                 case "custom":
-                    GameHost.StartCustomBattle(new CustomBattleStarter());
+                    GameHost.StartCustomBattle();
                     break;
                 case "perk":
                     Hero.MainHero.HeroDeveloper.AddPerk(MBObjectManager.Instance.GetObject<PerkObject>(words[1]) ?? throw new ArgumentException("no such perk"));
@@ -87,10 +87,6 @@ namespace Launcher
                 default:
                     throw new ArgumentException("unknown command");
             }
-        }
-
-        private class CustomBattleStarter : IGameStarter
-        {
         }
 
         private static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);

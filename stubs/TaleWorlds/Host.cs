@@ -54,8 +54,12 @@ namespace TaleWorlds.MountAndBlade
         /// <summary>Starts a new campaign, or a loaded save when isNew is false, with a CampaignGameStarter unless another starter is given.</summary>
         public static void StartCampaign(bool isNew, IGameStarter starter = null) => StartGame(new Campaign(), isNew, starter ?? new CampaignGameStarter());
 
-        /// <summary>Starts a game with no campaign, as a custom battle does, with that starter.</summary>
-        public static void StartCustomBattle(IGameStarter starter) => StartGame(null, true, starter);
+        /// <summary>Starts a game with no campaign and a starter of its own, as a custom battle does.</summary>
+        public static void StartCustomBattle() => StartGame(null, true, new CustomBattleStarter());
+
+        private class CustomBattleStarter : IGameStarter
+        {
+        }
 
         /// <summary>A game still running ends first, as on the way back to the menu.</summary>
         private static void StartGame(Campaign campaign, bool isNew, IGameStarter starter)

@@ -54,7 +54,7 @@ namespace BattleBandage.Tests
             Assert.Contains("请学习技能解锁战场绷带MOD！", Shown(() => GameHost.OpenMission("battle")));
             GameHost.StartCampaign(true, new OtherStarter());
             Assert.Empty(Shown(() => GameHost.OpenMission("battle")));
-            GameHost.StartCustomBattle(new OtherStarter());
+            GameHost.StartCustomBattle();
         }
 
         [Theory]
