@@ -1,6 +1,6 @@
 /*
  * Campaign behavior that decides at each mission start whether the bandage features run. They run
- * only when the main hero has the BandagePrek perk and the mission is a combat mission outside
+ * only when the main hero has the BandagePerk perk and the mission is a combat mission outside
  * arena practice and tournaments. In that case it attaches the timer, cure and horse mission
  * logics. It also offers shared helpers for on-screen messages.
  */
@@ -35,10 +35,10 @@ namespace BattleBandage
             LPLog.Instance.LogInfo("启动战场检测");
             // The mission passed by the event is cast directly to Mission.
             Mission mission = (Mission)m;
-            bool isOpenBattleCure = Hero.MainHero.GetPerkValue(BattleNewSkill.BandagePrek);
+            bool isOpenBattleCure = Hero.MainHero.GetPerkValue(BattleNewSkill.BandagePerk);
 
-            var pracitce = mission.GetMissionBehaviour<SandBox.ArenaPracticeFightMissionController>();
-            if (isOpenBattleCure && pracitce != null)
+            var practice = mission.GetMissionBehaviour<SandBox.ArenaPracticeFightMissionController>();
+            if (isOpenBattleCure && practice != null)
             {
                 BattleCureBehavior.DisplayMessage(new TextObject("{=bandage-check1}竞技练习无法使用绷带"));
                 return;

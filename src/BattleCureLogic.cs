@@ -36,9 +36,9 @@ namespace BattleBandage
 		private float FirstDose = 0.5f;
 
 		//一些标志
-		public bool Cureing = false;
+		public bool Curing = false;
 
-		public bool Cureed = false;
+		public bool Cured = false;
 
 		private float _nowTime;
 
@@ -95,23 +95,23 @@ namespace BattleBandage
         public void InitBandageData() 
         {
             LPLog.Instance.LogInfo("初始化战场绷带");
-            IsAugment = _playerHero.GetPerkValue(BattleNewSkill.BandageAmountPrek);
-            CureMount = _playerHero.GetPerkValue(BattleNewSkill.BandageMountPrek);
+            IsAugment = _playerHero.GetPerkValue(BattleNewSkill.BandageAmountPerk);
+            CureMount = _playerHero.GetPerkValue(BattleNewSkill.BandageMountPerk);
             cureAgents = new List<Agent>();
             if (IsAugment) 
             {
-                MaxBandageCount += (int)BattleNewSkill.BandageAmountPrek.PrimaryBonus;
+                MaxBandageCount += (int)BattleNewSkill.BandageAmountPerk.PrimaryBonus;
             }
 
-            if (_playerHero.GetPerkValue(BattleNewSkill.BandageEnhancePrek)) 
+            if (_playerHero.GetPerkValue(BattleNewSkill.BandageEnhancePerk)) 
             {
-                FirstDose += BattleNewSkill.BandageEnhancePrek.PrimaryBonus * 0.01f;
+                FirstDose += BattleNewSkill.BandageEnhancePerk.PrimaryBonus * 0.01f;
             }
 
-            IsGroupCure = _playerHero.GetPerkValue(BattleNewSkill.BandageGrouptPrek);
-            CureRange = BattleNewSkill.BandageGrouptPrek.PrimaryBonus;
+            IsGroupCure = _playerHero.GetPerkValue(BattleNewSkill.BandageGroupPerk);
+            CureRange = BattleNewSkill.BandageGroupPerk.PrimaryBonus;
 
-            NoBreak = _playerHero.GetPerkValue(BattleNewSkill.BandagePowerfulPrek);
+            NoBreak = _playerHero.GetPerkValue(BattleNewSkill.BandagePowerfulPerk);
             _nowBandageCount = MaxBandageCount;
             TextObject BattleStart = new TextObject("{=bandage-check4}装载 {count} 绷带");
             BattleStart.SetTextVariable("count", MaxBandageCount);
@@ -137,7 +137,7 @@ namespace BattleBandage
 		{
             if (_nowBandageCount >0) 
             {
-				if (Mission.InputManager.IsKeyDown(InputKey.H) && !Cureed)
+				if (Mission.InputManager.IsKeyDown(InputKey.H) && !Cured)
 				{
                     ShowBandageUI(dt);
 				}
@@ -205,7 +205,7 @@ namespace BattleBandage
 
             BandageLayer.LoadMovie("BandageProgress", BandageProgress);
             BandageProgress.MaxTime = 3f;
-            if (_playerHero.GetPerkValue(BattleNewSkill.BandageQuickPrek)) BandageProgress.MaxTime *= 0.5f;
+            if (_playerHero.GetPerkValue(BattleNewSkill.BandageQuickPerk)) BandageProgress.MaxTime *= 0.5f;
         }
 
         private void CreateGameUI()
@@ -230,8 +230,8 @@ namespace BattleBandage
         /// </summary>
         private void EndBandage() 
         {
-            Cureed = false;
-            Cureing = false;
+            Cured = false;
+            Curing = false;
             cureAgents.Clear();
         }
         /// <summary>
@@ -272,7 +272,7 @@ namespace BattleBandage
                     CloseBandageUI();
                 }
                 
-                if (Cureing && !NoBreak)
+                if (Curing && !NoBreak)
 				{
 					if (CheckPlayerAlive() && affectedAgent == PlayerAgent) BattleCureBehavior.DisplayMessage(new TextObject("{=bandage-break2}恢复被打断!"), new Color(0.8f, 0.2f, 0f, 1f));
 					RemoveCureAgent(affectedAgent);
@@ -314,7 +314,7 @@ namespace BattleBandage
 		public void RecuperateHp(float dt)
 		{
 			//判断是否需要停止
-			if (!Cureing || NowCount >= DurationTime)
+			if (!Curing || NowCount >= DurationTime)
 			{
 				EndBandage();
 			}
@@ -359,7 +359,7 @@ namespace BattleBandage
                 if (showHint) BattleCureBehavior.DisplayMessage("当前生命值已满!");
                 return false;
             }
-            else if(Cureing) 
+            else if(Curing) 
             {
                 if (showHint) BattleCureBehavior.DisplayMessage("上个治疗效果还未结束!", new Color(0f, 0.8f, 0.2f, 1f));
                 return false;
@@ -381,8 +381,8 @@ namespace BattleBandage
         private void StartBandage()
         {
             MBSoundEvent.PlaySound(SoundEvent.GetEventIdFromString("event:/mission/tutorial/vo/riding/pick_mounted_bow"), PlayerAgent.GetWorldPosition().Position);
-            Cureed = true;
-            Cureing = true;
+            Cured = true;
+            Curing = true;
 
 
             //治疗目标的生命值总共可以回升至
@@ -400,8 +400,8 @@ namespace BattleBandage
 			float learningRate = Campaign.Current.Models.CharacterDevelopmentModel.CalculateLearningRate(_playerHero.GetAttributeValue(CharacterAttributesEnum.Intelligence),
 				_playerHero.HeroDeveloper.GetFocus(DefaultSkills.Medicine), _playerHero.GetSkillValue(DefaultSkills.Medicine), _playerHero.Level, CharacterAttributes.GetCharacterAttribute(DefaultSkills.Medicine.CharacterAttributeEnum).Name);
 
-            TextObject Recover = new TextObject("{=bandage-recover}已使用绷带回血中.总共可以恢复 {Turbocharger}");
-            Recover.SetTextVariable("Turbocharger", (int)_targetCureDose);
+            TextObject Recover = new TextObject("{=bandage-recover}已使用绷带回血中.总共可以恢复 {CURE_DOSE}");
+            Recover.SetTextVariable("CURE_DOSE", (int)_targetCureDose);
 			BattleCureBehavior.DisplayMessage(Recover,new Color(0f, 0.9f, 0.1f, 1f));
 
 
@@ -409,10 +409,10 @@ namespace BattleBandage
 			int expTotal = (int)(learningRate * 10f * (1f - GetCurrentHealthPercent()));
             if (IsGroupCure && cureAgents.Count > 1) 
             {
-                TextObject allay_cure = new TextObject("{=bandage-recover2}治疗周围友军 {ALLAY_COUNT} 个");
-                allay_cure.SetTextVariable("ALLAY_COUNT", cureAgents.Count -1);
+                TextObject ally_cure = new TextObject("{=bandage-recover2}治疗周围友军 {ALLY_COUNT} 个");
+                ally_cure.SetTextVariable("ALLY_COUNT", cureAgents.Count -1);
 				expTotal = (int)(expTotal * cureAgents.Count* 0.5f);
-                BattleCureBehavior.DisplayMessage(allay_cure, new Color(0f, 0.9f, 0.1f, 1f));
+                BattleCureBehavior.DisplayMessage(ally_cure, new Color(0f, 0.9f, 0.1f, 1f));
             }
 
 			Recover = new TextObject("{=bandage-recover3}增加医疗经验: {ADD_EXP}");

@@ -7,16 +7,16 @@ namespace BattleBandage
     public class BattleNewSkill
     {
         //战场绷带特技
-        public static PerkObject BandagePrek;
-        public static PerkObject BandageEnhancePrek;
-        public static PerkObject BandageAmountPrek;
-        public static PerkObject BandageGrouptPrek;
+        public static PerkObject BandagePerk;
+        public static PerkObject BandageEnhancePerk;
+        public static PerkObject BandageAmountPerk;
+        public static PerkObject BandageGroupPerk;
 
-        public static PerkObject BandagePowerfulPrek;
+        public static PerkObject BandagePowerfulPerk;
 
-        public static PerkObject BandageQuickPrek;
+        public static PerkObject BandageQuickPerk;
 
-        public static PerkObject BandageMountPrek;
+        public static PerkObject BandageMountPerk;
 
 
         public List<PerkObject> perkObjects = new List<PerkObject>();
@@ -27,42 +27,42 @@ namespace BattleBandage
         {
             LPLog.Instance.LogInfo("添加新的技能特效");
             _game = game;
-            BandagePrek = CreatePerk("Bandage");
-            BandageEnhancePrek = CreatePerk("BandageEnhance");
-            BandageAmountPrek = CreatePerk("BandageAmount");
-            BandageGrouptPrek = CreatePerk("BandageGroup");
+            BandagePerk = CreatePerk("Bandage");
+            BandageEnhancePerk = CreatePerk("BandageEnhance");
+            BandageAmountPerk = CreatePerk("BandageAmount");
+            BandageGroupPerk = CreatePerk("BandageGroup");
 
-            BandagePowerfulPrek = CreatePerk("BandagePowerfulPrek");
+            BandagePowerfulPerk = CreatePerk("BandagePowerfulPrek");
 
-            BandageQuickPrek = CreatePerk("BandageQuickPrek");
+            BandageQuickPerk = CreatePerk("BandageQuickPrek");
 
-            BandageMountPrek = CreatePerk("BandageMountPrek");
+            BandageMountPerk = CreatePerk("BandageMountPrek");
 
-            InitPrek();
+            InitPerks();
         }
 
-        private void InitPrek()
+        private void InitPerks()
         {
             //技能类型：医疗
-            BandagePrek.Initialize("{=bandage1}Use Bandage", "{=bandage2}战场上能够使用绷带治疗自己,第一次回血效果是50%,此后每次治疗效果减半,并且在绷带数量大于等于2的情况下,在受到致命伤害时可以抵消此次伤害并保留一定量的生命值", DefaultSkills.Medicine, 5, null, SkillEffect.PerkRole.Personal, 10f, SkillEffect.PerkRole.None, 0f);
+            BandagePerk.Initialize("{=bandage1}Use Bandage", "{=bandage2}战场上能够使用绷带治疗自己,第一次回血效果是50%,此后每次治疗效果减半,并且在绷带数量大于等于2的情况下,在受到致命伤害时可以抵消此次伤害并保留一定量的生命值", DefaultSkills.Medicine, 5, null, SkillEffect.PerkRole.Personal, 10f, SkillEffect.PerkRole.None, 0f);
 
-            BandageMountPrek.Initialize("{=bandage-ss}生死与共", "{=bandage-ss2}如果在马上使用也能够会恢复坐骑的生命值",
+            BandageMountPerk.Initialize("{=bandage-ss}生死与共", "{=bandage-ss2}如果在马上使用也能够会恢复坐骑的生命值",
         DefaultSkills.Medicine, 37, null, SkillEffect.PerkRole.Personal, 0, SkillEffect.PerkRole.None, 0f);
 
-            BandageAmountPrek.Initialize("{=bandage-kc}扩充容量", "{=bandage-kc2}可以携带更多的绷带，数量为5个,但是治疗效果会被固定在15%",
-                DefaultSkills.Medicine, 62, BandageEnhancePrek, SkillEffect.PerkRole.Personal, 2, SkillEffect.PerkRole.None, 0f);
+            BandageAmountPerk.Initialize("{=bandage-kc}扩充容量", "{=bandage-kc2}可以携带更多的绷带，数量为5个,但是治疗效果会被固定在15%",
+                DefaultSkills.Medicine, 62, BandageEnhancePerk, SkillEffect.PerkRole.Personal, 2, SkillEffect.PerkRole.None, 0f);
 
 
-            BandageEnhancePrek.Initialize("{=bodysuit}医术精湛", "{=bodysuit2}增强绷带的回血效果，第一次回血上限增加30%",
-                DefaultSkills.Medicine, 62, BandageAmountPrek, SkillEffect.PerkRole.Personal, 30, SkillEffect.PerkRole.None, 0f, SkillEffect.EffectIncrementType.AddFactor);
+            BandageEnhancePerk.Initialize("{=bodysuit}医术精湛", "{=bodysuit2}增强绷带的回血效果，第一次回血上限增加30%",
+                DefaultSkills.Medicine, 62, BandageAmountPerk, SkillEffect.PerkRole.Personal, 30, SkillEffect.PerkRole.None, 0f, SkillEffect.EffectIncrementType.AddFactor);
 
-            BandageQuickPrek.Initialize("{=bandage-qu}运用自如", "{=bandage-qu2}使用绷带的速度加快50%",
+            BandageQuickPerk.Initialize("{=bandage-qu}运用自如", "{=bandage-qu2}使用绷带的速度加快50%",
     DefaultSkills.Medicine, 162, null, SkillEffect.PerkRole.Personal, 50, SkillEffect.PerkRole.None, 0f, SkillEffect.EffectIncrementType.AddFactor);
 
-            BandageGrouptPrek.Initialize("{=bandage-group}群体治疗", "{=bandage-group2}使用绷带可以连带恢复周围友军的生命值,但是恢复效果减半,恢复范围周围15米",
+            BandageGroupPerk.Initialize("{=bandage-group}群体治疗", "{=bandage-group2}使用绷带可以连带恢复周围友军的生命值,但是恢复效果减半,恢复范围周围15米",
     DefaultSkills.Medicine, 187, null, SkillEffect.PerkRole.PartyMember, 15, SkillEffect.PerkRole.None, 0f, SkillEffect.EffectIncrementType.AddFactor);
 
-            BandagePowerfulPrek.Initialize("{=bandage-pow}强力药剂", "{=bandage-pow2}使用绷带持续恢复生命值时被不会再被打断，但是在准备使用时仍会被打断",
+            BandagePowerfulPerk.Initialize("{=bandage-pow}强力药剂", "{=bandage-pow2}使用绷带持续恢复生命值时被不会再被打断，但是在准备使用时仍会被打断",
 DefaultSkills.Medicine, 212, null, SkillEffect.PerkRole.PartyMember, 0, SkillEffect.PerkRole.None, 0f, SkillEffect.EffectIncrementType.AddFactor);
         }
 

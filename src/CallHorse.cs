@@ -30,7 +30,7 @@ namespace BattleBandage
         /// </summary>
         private LookActions actionlook;
 
-        private bool IsCoold;
+        private bool IsCooling;
         private float nowTime;
 
 
@@ -47,14 +47,14 @@ namespace BattleBandage
             if (!CheckPlayerAlive()) return;
             if (actionlook == null) actionlook = new LookActions(PlayerAgent, base.Mission);
             actionlook?.Update(dt);
-            if (IsCoold)
+            if (IsCooling)
             {
                 nowTime += dt;
-                IsCoold = nowTime < cooldownTime;
+                IsCooling = nowTime < cooldownTime;
             }
             if (Mission.InputManager.IsKeyPressed(InputKey.B))
             {
-                if (IsCoold)
+                if (IsCooling)
                 {
                     InformationManager.DisplayMessage(new InformationMessage(new TextObject("稍微歇口气再叫马吧~").ToString()));
                 }
@@ -77,7 +77,7 @@ namespace BattleBandage
             if (PlayerAgent.HasMount) return;
             /*召唤冷却*/
             nowTime = 0;
-            IsCoold = true;
+            IsCooling = true;
 
             /*说话*/
             PlayerAgent.MakeVoice(SkinVoiceManager.VoiceType.Mount, SkinVoiceManager.CombatVoiceNetworkPredictionType.NoPrediction);

@@ -34,7 +34,7 @@ namespace BattleBandage
         /// <summary>
         /// A tap of either arrow plays the neighbouring action at once through the IsKeyPressed
         /// checks. Holding either arrow for more than MaxTime seconds moves the index by one on
-        /// every frame and only prints it. On release, the IsContorl flag makes ChangeAction step
+        /// every frame and only prints it. On release, the IsControl flag makes ChangeAction step
         /// once more and play that action.
         /// </summary>
         public void Update(float dt) 
@@ -44,7 +44,7 @@ namespace BattleBandage
                 nowTime += dt;
                 if (nowTime > MaxTime)
                 {
-                    IsContorl = true;
+                    IsControl = true;
                     currentActionIndex++;
                     if (currentActionIndex >= actionList.Count) currentActionIndex = 0;
                     BattleCureBehavior.DisplayMessage(currentActionIndex + " action -> " + actionList[currentActionIndex]);
@@ -54,8 +54,8 @@ namespace BattleBandage
             {
                 // Resetting the hold timer on release makes every new hold count from zero.
                 nowTime = 0;
-                if (IsContorl) ChangeAction(true);
-                IsContorl = false;
+                if (IsControl) ChangeAction(true);
+                IsControl = false;
             }
 
             if (mission.InputManager.IsKeyDown(InputKey.Left))
@@ -63,7 +63,7 @@ namespace BattleBandage
                 nowTime += dt;
                 if (nowTime > MaxTime)
                 {
-                    IsContorl = true;
+                    IsControl = true;
                     currentActionIndex--;
                     if (currentActionIndex < 0) currentActionIndex = actionList.Count - 1;
                     BattleCureBehavior.DisplayMessage(currentActionIndex + " action -> " + actionList[currentActionIndex]);
@@ -72,8 +72,8 @@ namespace BattleBandage
             if (mission.InputManager.IsKeyReleased(InputKey.Left))
             {
                 nowTime = 0;
-                if (IsContorl) ChangeAction(false);
-                IsContorl = false;
+                if (IsControl) ChangeAction(false);
+                IsControl = false;
             }
             if (mission.InputManager.IsKeyPressed(InputKey.Right))
             {
@@ -138,7 +138,7 @@ namespace BattleBandage
         private Agent PlayerAgent;
         private Mission mission;
         private float nowTime = 0;
-        private bool IsContorl = false;
+        private bool IsControl = false;
 
         private List<string> actionList = new List<string>();
 
