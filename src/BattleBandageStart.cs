@@ -154,25 +154,19 @@ namespace BattleBandage
             rdc.AddLocation("Modules/BattleBandage/GUI/GauntletUI/SpritePart/");
             rdc.CollectResources();
             //添加图片
-            SpriteData SpriteData = UIResourceManager.SpriteData;
-            int count = rdc.UIlists.Count;
-            int currCount = 0;
+            SpriteData spriteData = UIResourceManager.SpriteData;
             foreach (string path in rdc.UIlists)
             {
-                currCount++;
                 // The path is split on slashes. The last piece is the file name, and the rest,
                 // rejoined with a trailing slash, is the folder handed to the texture loader.
-                var getPath = path.Split('/');
-                var name = getPath[getPath.Length - 1]; ;
+                var pathParts = path.Split('/');
+                var name = pathParts[pathParts.Length - 1];
                 string spriteFile = "";
-                for (int i = 0; i < getPath.Length - 1; i++)
+                for (int i = 0; i < pathParts.Length - 1; i++)
                 {
-                    spriteFile += getPath[i] + "/";
+                    spriteFile += pathParts[i] + "/";
                 }
                 Texture texture = Texture.LoadTextureFromPath(name, spriteFile);
-                string width = texture.Width.ToString();
-                string height = texture.Height.ToString();
-                string size = texture.MemorySize.ToString();
 
 
                 string categoryName = "";
@@ -182,22 +176,22 @@ namespace BattleBandage
                 // gives heal. Every dot-separated piece except the extension is joined with
                 // nothing between, so my.heal.png yields myheal. Names must differ across images,
                 // because each one is added as a new key.
-                if (getPath[getPath.Length - 2] == "SPPerks")
+                if (pathParts[pathParts.Length - 2] == "SPPerks")
                 {
-                    categoryName += getPath[getPath.Length - 2] + "\\";
+                    categoryName += pathParts[pathParts.Length - 2] + "\\";
                 }
-                else if (getPath[getPath.Length - 2] != "SpritePart")
+                else if (pathParts[pathParts.Length - 2] != "SpritePart")
                 {
-                    categoryName += getPath[getPath.Length - 2] + "_";
+                    categoryName += pathParts[pathParts.Length - 2] + "_";
                 }
                 string[] nm =name.Split('.');
                 for (int i = 0; i < nm.Length - 1; i++)
                 {
                     categoryName += nm[i];
                 }
-                SpriteCategory category = new SpriteCategory(categoryName, SpriteData, 1);
+                SpriteCategory category = new SpriteCategory(categoryName, spriteData, 1);
                 category.SheetSizes = new Vec2i[] { new Vec2i(texture.Width, texture.Height) };
-                SpriteData.SpriteCategories.Add(categoryName, category);
+                spriteData.SpriteCategories.Add(categoryName, category);
                 // SheetID 1 points at the single sheet, which is read back below at index SheetID
                 // - 1, that is 0.
                 SpritePart spritePart = new SpritePart(categoryName, category, texture.Width, texture.Height)
@@ -207,12 +201,12 @@ namespace BattleBandage
                     SheetY = 0
                 };
                 spritePart.UpdateInitValues();
-                SpriteGeneric value2 = new SpriteGeneric(categoryName, spritePart);
-                SpriteData.SpriteNames.Add(value2.Name, value2);
+                SpriteGeneric sprite = new SpriteGeneric(categoryName, spritePart);
+                spriteData.SpriteNames.Add(sprite.Name, sprite);
                 // After the category loads its sheets, slot 0 is overwritten with the texture read
                 // from the file, so the sprite draws that image.
                 category.Load(UIResourceManager.ResourceContext, UIResourceManager.UIResourceDepot);
-                SpriteData.SpriteCategories[categoryName].SpriteSheets[spritePart.SheetID - 1] = new
+                spriteData.SpriteCategories[categoryName].SpriteSheets[spritePart.SheetID - 1] = new
                     TaleWorlds.TwoDimension.Texture(new EngineTexture(texture));
             }
         }

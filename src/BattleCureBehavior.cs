@@ -83,11 +83,11 @@ namespace BattleBandage
         public static void DisplayMessage(string msg)
         {
 
-            InformationManager.DisplayMessage(new InformationMessage(new TaleWorlds.Localization.TextObject(msg).ToString()));
+            InformationManager.DisplayMessage(new InformationMessage(new TextObject(msg).ToString()));
         }
         public static void DisplayMessage(string msg, Color color)
         {
-            InformationManager.DisplayMessage(new InformationMessage(new TaleWorlds.Localization.TextObject(msg).ToString(), color));
+            InformationManager.DisplayMessage(new InformationMessage(new TextObject(msg).ToString(), color));
         }
 
         public static void DisplayMessage(TextObject msg)

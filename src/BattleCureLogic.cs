@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BattleBandage;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.Core;
 using TaleWorlds.Engine;
@@ -443,8 +442,7 @@ namespace BattleBandage
             cureAgents.Clear();
             if (IsGroupCure)
             {
-                IEnumerable<Agent> allyCount = Mission.GetNearbyAllyAgents(PlayerAgent.GetWorldPosition().AsVec2, CureRange, PlayerAgent.Team);
-                cureAgents.AddRange(allyCount);
+                cureAgents.AddRange(Mission.GetNearbyAllyAgents(PlayerAgent.GetWorldPosition().AsVec2, CureRange, PlayerAgent.Team));
             }
             else
             {

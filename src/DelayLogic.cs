@@ -96,7 +96,7 @@ namespace BattleBandage
 
         public bool IsLoop;
         public bool IsEnd = false;
-        public DelayTimer(float duration, System.Action expireAction, bool isLoop = false)
+        public DelayTimer(float duration, Action expireAction, bool isLoop = false)
         {
             this.EndAction = expireAction;
             this.IsLoop = isLoop;

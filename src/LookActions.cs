@@ -92,13 +92,10 @@ namespace BattleBandage
         private void LoadActionFile()
         {
             XmlDocument xml = new XmlDocument();
-            XmlReaderSettings xs = new XmlReaderSettings();
-            xs.IgnoreComments = true;
             xml.Load(ActionFilePath);
             XmlNode root = xml.SelectSingleNode("/base/action_sets/action_set");
             XmlNodeList actionSetNodeList = root.ChildNodes;
             BattleCureBehavior.DisplayMessage("nodelist:" + actionSetNodeList.Count);
-            int count = 0;
             foreach (XmlNode a in actionSetNodeList)
             {
                 if (a.Name=="action")

@@ -21,8 +21,6 @@ namespace TaleWorlds.Engine
 
         public int Height { get; private set; }
 
-        public int MemorySize => Width * Height * 4;
-
         /// <summary>Width and height are read from the PNG header.</summary>
         public static Texture LoadTextureFromPath(string fileName, string folder)
         {
