@@ -10,20 +10,20 @@ namespace BattleBandage
 {
     public class BandageScreen : ScreenBase
     {
-        private readonly BattleBandageView _bandageLayer;
+        private readonly BattleBandageView _bandageView;
 
         private bool OldGameStateManagerDisabled;
 
 		public BandageScreen()
         {
-            _bandageLayer = new BattleBandageView();
+            _bandageView = new BattleBandageView();
         }
 
 
 
         protected override void OnInitialize()
 		{
-			base.AddLayer(this._bandageLayer.GauntletLayer);
+			base.AddLayer(this._bandageView.GauntletLayer);
 
 		}
 

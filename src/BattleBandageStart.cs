@@ -184,10 +184,10 @@ namespace BattleBandage
                 {
                     categoryName += pathParts[pathParts.Length - 2] + "_";
                 }
-                string[] nm =name.Split('.');
-                for (int i = 0; i < nm.Length - 1; i++)
+                string[] nameParts = name.Split('.');
+                for (int i = 0; i < nameParts.Length - 1; i++)
                 {
-                    categoryName += nm[i];
+                    categoryName += nameParts[i];
                 }
                 SpriteCategory category = new SpriteCategory(categoryName, spriteData, 1);
                 category.SheetSizes = new Vec2i[] { new Vec2i(texture.Width, texture.Height) };
