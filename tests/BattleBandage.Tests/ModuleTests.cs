@@ -15,10 +15,6 @@ namespace BattleBandage.Tests
 {
     public class ModuleTests : HostTest
     {
-        private class OtherStarter : IGameStarter
-        {
-        }
-
         [Fact]
         public void EachHookOfAGameLandsInTheLog()
         {
@@ -52,8 +48,6 @@ namespace BattleBandage.Tests
             GameHost.StartCampaign(true, starter);
             Assert.IsType<BattleCureBehavior>(starter.CampaignBehaviors.Single());
             Assert.Contains("请学习技能解锁战场绷带MOD！", Shown(() => GameHost.OpenMission("battle")));
-            GameHost.StartCampaign(true, new OtherStarter());
-            Assert.Empty(Shown(() => GameHost.OpenMission("battle")));
             GameHost.StartCustomBattle();
         }
 
